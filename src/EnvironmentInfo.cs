@@ -17,7 +17,7 @@ namespace Quabenor.Outlook.AddIn
 			get
 			{
 				var instance = Name == "Production" ? string.Empty : Name.ToLowerInvariant().Substring(0, 4);
-				return $"{AuthUrl}?mode=queryString&accessToken={AppId}&redirectUri=https://{instance}outlookweb.meetings.example/Views/Landing.html";
+				return $"{AuthUrl}?mode=queryString&accessToken={AppId}&redirectUri=https://{instance}outlookweb.webconf.example/Views/Landing.html";
 			}
 		}
 

@@ -13,6 +13,7 @@ namespace Quabenor.Outlook.AddIn {
     [ComVisible(true)]
     public partial class Ribbon : IRibbonExtensibility {
         private IRibbonUI ribbon;
+        private readonly ThisAddIn main;
 
         public Ribbon(ThisAddIn thisAddIn) {
             main = thisAddIn;

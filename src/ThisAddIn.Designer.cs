@@ -54,3 +54,21 @@ namespace Quabenor.Outlook.AddIn {
         }
     }
 }
+
+namespace Quabenor.Outlook.AddIn {
+    public sealed partial class ThisAddIn {
+        internal Microsoft.Office.Interop.Outlook.Application Application;
+        private object missing;
+    }
+
+    [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.VisualStudio.Tools.Office.ProgrammingModel.dll", "14.0.0.0")]
+    internal sealed partial class Globals {
+        private Globals() {
+        }
+
+        internal static ThisAddIn ThisAddIn { get; set; }
+
+        internal static Microsoft.Office.Tools.Outlook.Factory Factory { get; set; }
+    }
+}

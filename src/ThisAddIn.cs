@@ -38,6 +38,80 @@ namespace Quabenor.Outlook.AddIn
     [PermissionSet(SecurityAction.Demand, Name = "FullTrust")]
     public sealed partial class ThisAddIn : Microsoft.Office.Tools.Outlook.OutlookAddInBase
     {
+        internal const string MeetingId = "meetingId";
+        internal const string MeetingUrl = "meetingUrl";
+        internal const string ProcessState = "processState";
+        internal const string AppointmentPreProcessing = "preProcessing";
+        internal const string AppointmentProcessing = "processing";
+        internal const string AppointmentProcessed = "processed";
+        private const string QuabenorOutlookResilienceKey = @"Software\Quabenor\Outlook\Resilience";
+
+        internal static readonly Logger Log = Logger.GetLogger("Quabenor.Outlook.AddIn");
+        internal static readonly UcapiClient Ucapi = new UcapiClient();
+        internal static EnvironmentMeta CurrentEnvironment { get; private set; }
+        internal static string VstoPath { get; private set; }
+        internal static string ProductVersion { get; private set; }
+        internal static MeetingsUser UserSettings { get; set; }
+
+        internal QuabenorAuthService AuthService { get; private set; }
+
+        private UserProfile profile;
+        private Ribbon ribbon;
+        private IntPtr waitCursor;
+        private Regex longUrl;
+        private Regex shortUrl;
+        private System.Timers.Timer logUploadTimer;
+        private System.Windows.Forms.Timer startupTimer;
+        private System.Windows.Forms.Timer updateTimer;
+        private string downloadedUpdatePath;
+        private bool runUpdateOnShutdown;
+
+        [DllImport("user32.dll")]
+        private static extern IntPtr LoadCursor(IntPtr hInstance, IntPtr lpCursorName);
+
+        [DllImport("user32.dll")]
+        private static extern IntPtr SetCursor(IntPtr hCursor);
+
+        private void InternalStartup()
+        {
+            Startup += ThisAddIn_Startup;
+            Shutdown += ThisAddIn_Shutdown;
+        }
+
+        void ThisAddIn_Startup(object sender, EventArgs e)
+        {
+            Application.ItemSend += Application_ItemSend;
+            ((ApplicationEvents_11_Event)Application).Quit += Outlook_Quit;
+
+            startupTimer = new System.Windows.Forms.Timer { Interval = 1000 };
+            startupTimer.Tick += OnInitializeTimerTick;
+            startupTimer.Start();
+        }
+
+        /// <summary>
+        /// Stops the timers and, when an update was downloaded, starts its installer. Runs on Outlook's quit and
+        /// again on the add-in's shutdown; the second call finds nothing left to do.
+        /// </summary>
+        private void ShutDown()
+        {
+            startupTimer?.Stop();
+            startupTimer?.Dispose();
+            startupTimer = null;
+            updateTimer?.Stop();
+            updateTimer?.Dispose();
+            updateTimer = null;
+            logUploadTimer?.Stop();
+            logUploadTimer?.Dispose();
+            logUploadTimer = null;
+
+            if (runUpdateOnShutdown)
+            {
+                runUpdateOnShutdown = false;
+                Log.Info($"[main ] starting update {downloadedUpdatePath}");
+                Process.Start(downloadedUpdatePath);
+            }
+        }
+
         internal UserProfile Profile
         {
             get { return profile; }
@@ -463,13 +537,13 @@ namespace Quabenor.Outlook.AddIn
                     return null;
                 }
 
-                if (shortUrl.Match(body).Groups.Count == 1)
+                if (shortUrl.Match(body).Success)
                 {
                     url = shortUrl.Match(body).Groups[0].Value;
                 }
                 else
                 {
-                    if (longUrl.Match(body).Groups.Count == 1)
+                    if (longUrl.Match(body).Success)
                     {
                         url = longUrl.Match(body).Groups[0].Value;
                     }

@@ -115,10 +115,8 @@ namespace Quabenor.Outlook.AddIn.Forms
 								break;
 							default:
 								ThisAddIn.Log.Error($"Unknown environment returned from login. [{environment}] not supported.");
-								// This Abort is overwritten below, since the result is still set
-								// to OK.
 								this.DialogResult = DialogResult.Abort;
-								break;
+								return;
 						}
 
 						this.TempToken = token;
