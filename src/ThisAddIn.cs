@@ -759,6 +759,7 @@ namespace Quabenor.Outlook.AddIn
             try
             {
                 RefreshDelegateSettings();
+                ribbon?.RefreshRibbon();
 
                 updateTimer = new System.Windows.Forms.Timer
                 {

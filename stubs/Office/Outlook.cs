@@ -132,7 +132,7 @@ namespace Microsoft.Office.Interop.Outlook
     public class Items : IEnumerable
     {
         private readonly MAPIFolder folder;
-        internal readonly List<AppointmentItem> List = new List<AppointmentItem>();
+        public readonly List<AppointmentItem> List = new List<AppointmentItem>();
         internal Items(MAPIFolder folder) => this.folder = folder;
         public int Count => List.Count;
         public AppointmentItem this[int index] => List[index - 1];

@@ -34,7 +34,7 @@ namespace OutlookHost
         private readonly Dictionary<string, string> shown = new Dictionary<string, string>();
         private readonly Dictionary<string, MAPIFolder> shared = new Dictionary<string, MAPIFolder>();
         private readonly HashSet<string> images = new HashSet<string>();
-        private Control marshal;
+        private static Control marshal;
         private IEntryPoint addIn;
         private object ribbon;
         private Inspector readFor;
@@ -43,34 +43,41 @@ namespace OutlookHost
         public OutlookApplication App { get; private set; }
         public TextWriter Out { get; set; } = TextWriter.Synchronized(Console.Out);
         public bool Exited { get; private set; }
+        public event Action Closed;
 
-        /// <summary>Starts Outlook's UI thread, loads the add-in on it and returns once it is loaded.</summary>
+        /// <summary>
+        /// Loads the add-in in a new Outlook and returns once it is loaded. All of them share one UI thread, as Mono's
+        /// Windows Forms synchronization context serves only the first thread it was made on.
+        /// </summary>
         public static Host Start(string user, string addInPath)
         {
-            var host = new Host();
-            var ready = new ManualResetEventSlim();
-            System.Exception failure = null;
-            var thread = new Thread(() =>
+            lock (typeof(Host))
             {
-                try
+                if (marshal == null)
                 {
-                    host.marshal = new Control();
-                    host.marshal.CreateControl();
-                    host.App = new OutlookApplication(user);
-                    host.App.QuitRequested += () => host.Quit();
-                    host.App.RequestSent += r => host.Out.WriteLine($"sent: {Describe(r)}");
-                    host.Load(addInPath);
+                    var ready = new ManualResetEventSlim();
+                    var thread = new Thread(() =>
+                    {
+                        marshal = new Control();
+                        marshal.CreateControl();
+                        ready.Set();
+                        System.Windows.Forms.Application.Run();
+                    });
+                    thread.SetApartmentState(ApartmentState.STA);
+                    thread.IsBackground = true;
+                    thread.Start();
+                    ready.Wait();
                 }
-                catch (Exception ex) { failure = ex; }
-                ready.Set();
-                if (failure == null) System.Windows.Forms.Application.Run();
-                host.Exited = true;
+            }
+            var host = new Host();
+            host.Run(() =>
+            {
+                host.App = new OutlookApplication(user);
+                host.App.QuitRequested += host.Quit;
+                host.App.RequestSent += r => host.Out.WriteLine($"sent: {Describe(r)}");
+                host.Load(addInPath);
+                return host;
             });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.IsBackground = true;
-            thread.Start();
-            ready.Wait();
-            if (failure != null) throw new InvalidOperationException("The add-in failed to load.", failure);
             return host;
         }
 
@@ -166,7 +173,11 @@ namespace OutlookHost
         public void Post(string line) => marshal.BeginInvoke(new Action(() => Out.WriteLine(Execute(line))));
 
         /// <summary>Runs code on the UI thread and waits for it.</summary>
-        public T Run<T>(Func<T> code) => (T)marshal.Invoke(code);
+        public T Run<T>(Func<T> code)
+        {
+            try { return (T)marshal.Invoke(code); }
+            catch (TargetInvocationException ex) { throw ex.InnerException; }
+        }
 
         public string Execute(string line)
         {
@@ -267,7 +278,8 @@ namespace OutlookHost
             quit = true;
             App.RaiseQuit();
             addIn.OnShutdown();
-            System.Windows.Forms.Application.ExitThread();
+            Exited = true;
+            Closed?.Invoke();
         }
     }
 }

@@ -10,14 +10,14 @@ namespace OutlookHost
         {
             var user = args.Length > 0 ? args[0] : Environment.GetEnvironmentVariable("QUABENOR_USER") ?? "alice@quabenor.example";
             var host = Host.Start(user, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Quabenor.Outlook.AddIn.dll"));
-            string line;
-            while (!host.Exited && (line = Console.ReadLine()) != null)
+            host.Closed += () =>
             {
-                if (line.Trim() == "quit") { host.Run(() => host.Execute("quit")); break; }
-                host.Post(line);
-            }
-            if (!host.Exited) host.Run(() => host.Execute("quit"));
-            Console.WriteLine("Outlook closed");
+                Console.WriteLine("Outlook closed");
+                Environment.Exit(0);
+            };
+            string line;
+            while ((line = Console.ReadLine()) != null && line.Trim() != "quit") host.Post(line);
+            host.Run(() => host.Execute("quit"));
             return 0;
         }
     }

@@ -1,0 +1,20 @@
+#!/bin/sh
+# Builds every project and runs all tests under Mono and Xvfb (run as root: the services' setup trusts their CA
+# and maps their hosts). Prints xunit's summary and a closing line "N passed, N failed".
+set -e
+cd "$(dirname "$0")/.."
+tests="$PWD/tests/Quabenor.Outlook.AddIn.Tests/bin/Debug/net48"
+. stubs/env.sh "$tests"
+dotnet build Quabenor.Outlook.slnx -v q -nologo
+stubs/Services/setup.sh
+export XDG_OPEN_LOG=$(mktemp)
+set +e
+xvfb-run -a -s "-screen 0 1280x1024x24" mono ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe \
+  "$tests/Quabenor.Outlook.AddIn.Tests.dll" -parallel none -noshadow "$@" | tee test-output.log
+status=$?
+set -e
+summary=$(grep -E "Total: [0-9]+, Errors: [0-9]+, Failed: [0-9]+" test-output.log | tail -1)
+total=$(echo "$summary" | sed -E 's/.*Total: ([0-9]+).*/\1/'); failed=$(echo "$summary" | sed -E 's/.*Failed: ([0-9]+).*/\1/')
+skipped=$(echo "$summary" | sed -E 's/.*Skipped: ([0-9]+).*/\1/'); errors=$(echo "$summary" | sed -E 's/.*Errors: ([0-9]+).*/\1/')
+echo "${total:+$((total - failed - skipped))} passed, $((${failed:-0} + ${errors:-0})) failed"
+exit $status
