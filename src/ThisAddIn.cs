@@ -100,9 +100,9 @@ namespace Quabenor.Outlook.AddIn
             updateTimer?.Stop();
             updateTimer?.Dispose();
             updateTimer = null;
-            logUploadTimer?.Stop();
-            logUploadTimer?.Dispose();
-            logUploadTimer = null;
+            logUploadTimer.Stop();
+            logUploadTimer.Dispose();
+            Logger.SplunkLogging.BufferFull -= HandleSplunkBufferFull;
 
             if (runUpdateOnShutdown)
             {

@@ -5,7 +5,7 @@
 set -e
 cd "$(dirname "$0")/.."
 host="$PWD/stubs/OutlookHost/bin/Debug/net48"
-. stubs/env.sh "$host"
+bin="$host" . stubs/env.sh
 dotnet build Quabenor.Outlook.slnx -v q -nologo >/dev/null
 stubs/Services/setup.sh
 if ! curl -s -o /dev/null https://api.meetings.example/v1/users/me; then
@@ -14,4 +14,5 @@ if ! curl -s -o /dev/null https://api.meetings.example/v1/users/me; then
   sleep 3
   echo "services: started, their log is services.log"
 fi
+export LD_PRELOAD="$shell"
 if [ -n "$DISPLAY" ]; then mono "$host/OutlookHost.exe"; else xvfb-run -a -s "-screen 0 1280x1024x24" mono "$host/OutlookHost.exe"; fi

@@ -4,12 +4,12 @@
 set -e
 cd "$(dirname "$0")/.."
 tests="$PWD/tests/Quabenor.Outlook.AddIn.Tests/bin/Debug/net48"
-. stubs/env.sh "$tests"
+bin="$tests" . stubs/env.sh
 dotnet build Quabenor.Outlook.slnx -v q -nologo
 stubs/Services/setup.sh
 export XDG_OPEN_LOG=$(mktemp)
 set +e
-xvfb-run -a -s "-screen 0 1280x1024x24" mono ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe \
+LD_PRELOAD="$shell" xvfb-run -a -s "-screen 0 1280x1024x24" mono ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe \
   "$tests/Quabenor.Outlook.AddIn.Tests.dll" -parallel none -noshadow "$@" | tee test-output.log
 status=$?
 set -e

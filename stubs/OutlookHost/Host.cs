@@ -170,7 +170,10 @@ namespace OutlookHost
             string.Join(", ", item.UserProperties.All.Select(p => $"{p.Key}={p.Value}"));
 
         /// <summary>Runs a command on the UI thread without waiting for it; what it prints goes to Out.</summary>
-        public void Post(string line) => marshal.BeginInvoke(new Action(() => Out.WriteLine(Execute(line))));
+        public void Post(string line) => Begin(() => Out.WriteLine(Execute(line)));
+
+        /// <summary>Runs code on the UI thread without waiting for it.</summary>
+        public void Begin(Action code) => marshal.BeginInvoke(code);
 
         /// <summary>Runs code on the UI thread and waits for it.</summary>
         public T Run<T>(Func<T> code)
@@ -194,7 +197,7 @@ namespace OutlookHost
                             "ribbon                              the ribbon's controls: label, visible, enabled",
                             "click ID                            a ribbon control's action (menu ID: the calendar's context menu)",
                             "new SUBJECT | START | END | a@x, b@y a new appointment in the current calendar, opened",
-                            "open N | items | show N             open item N; list the calendar; one item whole",
+                            "open N | items | show [N]           open item N; list the calendar; item N (or the open one) whole",
                             "invite N | body N TEXT              item N becomes a received invitation; set its body",
                             "send N | cancel N                   send item N's meeting request or its cancellation",
                             "select START | END                  the calendar view's selected time range",
@@ -206,7 +209,7 @@ namespace OutlookHost
                         lines.AddRange(controls.Where(c => c.Where != "inspector").Select(c => { c.Context = App.ActiveExplorer(); return Show(c); }));
                         if (App.Inspector != null)
                         {
-                            lines.Add($"inspector: \"{((AppointmentItem)App.Inspector.CurrentItem).Subject}\"");
+                            lines.Add($"inspector: \"{((AppointmentItem)App.Inspector.CurrentItem).Subject}\" in {((AppointmentItem)App.Inspector.CurrentItem).Parent.Name}");
                             lines.AddRange(controls.Where(c => c.Where == "inspector").Select(c => { c.Context = App.Inspector; return Show(c); }));
                         }
                         return string.Join(Environment.NewLine, lines);
@@ -231,7 +234,7 @@ namespace OutlookHost
                         return string.Join(Environment.NewLine, Folder.Items.Cast<AppointmentItem>().Select((it, i) =>
                             $"{i + 1}. \"{it.Subject}\" {it.Start:yyyy-MM-dd HH:mm} - {it.End:HH:mm} location={it.Location} status={it.MeetingStatus} [{Props(it)}]").DefaultIfEmpty($"{Folder.Name} is empty"));
                     case "show":
-                        var s = Item(rest);
+                        var s = rest == "" ? (AppointmentItem)App.Inspector?.CurrentItem ?? throw new ArgumentException("no item is open") : Item(rest);
                         return $"subject: {s.Subject}\nstart: {s.Start:yyyy-MM-dd HH:mm}\nend: {s.End:yyyy-MM-dd HH:mm}\nlocation: {s.Location}\nstatus: {s.MeetingStatus}\n" +
                                $"recipients: {string.Join(", ", s.Recipients.Cast<Recipient>().Select(r => r.Address))}\nproperties: {Props(s)}\nbody:\n{s.Body}";
                     case "invite":

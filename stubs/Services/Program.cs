@@ -65,12 +65,13 @@ IResult Meeting(HttpContext ctx, JsonObject meeting)
     return Results.Text(meeting.ToJsonString(), "application/json");
 }
 
-// auth: signs in the chosen user and sends the browser back to the add-in's redirect with a one-time token.
-app.MapGet("/", (HttpContext ctx, string redirectUri) =>
+// auth: signs in the chosen user (or the one a login_hint names) and sends the browser back to the add-in's redirect with a one-time token.
+app.MapGet("/", (HttpContext ctx, string redirectUri, string login_hint) =>
 {
     var token = NewToken();
-    oneTimeTokens[token] = signInUser;
-    ctx.Items["about"] = (string)signInUser["email"];
+    var user = directory.FirstOrDefault(u => (string)u["email"] == login_hint) ?? signInUser;
+    oneTimeTokens[token] = user;
+    ctx.Items["about"] = (string)user["email"];
     return Results.Redirect($"{redirectUri}{(redirectUri.Contains('?') ? '&' : '?')}token={token}");
 }).RequireHost("auth.platform.example");
 
@@ -174,5 +175,5 @@ api.MapPost("/v2/logs", async (HttpContext ctx) =>
     return Results.Ok();
 });
 
-Console.WriteLine($"services: listening on 127.0.0.1:{options.GetValueOrDefault("port", "443")}, sign-in as {signInUser["email"]}, next version {nextVersion ?? "none"}");
+app.Lifetime.ApplicationStarted.Register(() => Console.WriteLine($"services: listening on 127.0.0.1:{options.GetValueOrDefault("port", "443")}, sign-in as {signInUser["email"]}, next version {nextVersion ?? "none"}"));
 app.Run();

@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Windows.Forms;
 using Newtonsoft.Json.Linq;
@@ -54,7 +55,15 @@ namespace Quabenor.Outlook.AddIn.Tests
             services.BeginOutputReadLine();
             servicesArgs = args;
             Assert.True(started.Wait(30000), "the services did not start");
-            AppDomain.CurrentDomain.DomainUnload += (s, e) => { try { services.Kill(); } catch (InvalidOperationException) { } };
+            AppDomain.CurrentDomain.DomainUnload -= End;
+            AppDomain.CurrentDomain.DomainUnload += End;
+        }
+
+        private static void End(object sender, EventArgs e)
+        {
+            if (Host != null && !Host.Exited) Host.Run(() => Host.Execute("quit"));
+            Host?.Run(() => { Application.ExitThread(); return 0; });
+            try { services.Kill(); } catch (InvalidOperationException) { }
         }
 
         /// <summary>
@@ -63,13 +72,17 @@ namespace Quabenor.Outlook.AddIn.Tests
         /// </summary>
         public static void Given(bool signedIn = true, string services = "")
         {
-            if (Host == null)
+            if (Host == null || Host.Exited)
             {
+                // This process keeps the add-in's static session when Outlook closes; a new start begins signed out.
+                if (Host != null) Do("click btnSignOut");
                 Services(services);
                 File.Delete(Profile);
+                System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(ThisAddIn).TypeHandle);
+                var fired = Regex.Matches(Log, "Initialization timer fired").Count;
                 Host = Host.Start(Alice, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Quabenor.Outlook.AddIn.dll"));
                 Host.Out = new StringWriter(output);
-                Until(() => Log.Contains("Initialization timer fired"), "the start-up timer");
+                Until(() => Regex.Matches(Log, "Initialization timer fired").Count > fired, "the start-up timer");
             }
             if (services != servicesArgs)
             {
@@ -155,17 +168,32 @@ namespace Quabenor.Outlook.AddIn.Tests
         public static void Answer(string caption, string button) => Press(Dialog(caption), button);
 
         /// <summary>The item as the meetings service has it, read with a session of the test's own.</summary>
-        public static JObject Meeting(string id)
+        public static JObject Meeting(string id) => JObject.Parse(Api(HttpMethod.Get, $"v2/meetings/{id}"));
+
+        /// <summary>A call to the meetings service with a session of the test's own, as the user named.</summary>
+        public static string Api(HttpMethod method, string path, string form = null, string user = Alice)
         {
             using (var http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }))
             {
-                var landing = http.GetAsync("https://auth.platform.example/?redirectUri=https://outlookweb.webconf.example/").Result.Headers.Location.ToString();
+                var landing = http.GetAsync($"https://auth.platform.example/?login_hint={user}&redirectUri=https://outlookweb.webconf.example/").Result.Headers.Location.ToString();
                 var exchange = new HttpRequestMessage(HttpMethod.Post, "https://warden.platform.example/api/v1/tokens/current/exchange");
                 exchange.Headers.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", landing.Split('=').Last());
                 var token = (string)JObject.Parse(http.SendAsync(exchange).Result.Content.ReadAsStringAsync().Result)["data"]["grant"]["token"];
                 http.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", token);
-                return JObject.Parse(http.GetStringAsync($"https://api.meetings.example/v2/meetings/{id}").Result);
+                var request = new HttpRequestMessage(method, $"https://api.meetings.example/{path}");
+                if (form != null) request.Content = new StringContent(form, Encoding.UTF8, "application/x-www-form-urlencoded");
+                return http.SendAsync(request).Result.Content.ReadAsStringAsync().Result;
             }
+        }
+
+        /// <summary>A new appointment (item 1 of the calendar) made a meeting through the ribbon; its meeting id.</summary>
+        public static string Create(string subject = "Planning", string recipients = Bob + ", " + Carol)
+        {
+            Do($"new {subject} | 2026-12-20 10:00 | 2026-12-20 10:30 | {recipients}");
+            Post("click btnQuabenorMeeting");
+            Press(Dialog("MeetingProperties"), "OK");
+            Until(() => Property(1, "meetingId") != null, "the meeting id on the item");
+            return Property(1, "meetingId");
         }
 
         /// <summary>The value of a user property on item n, as the host lists it.</summary>
