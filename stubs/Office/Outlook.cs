@@ -41,7 +41,7 @@ namespace Microsoft.Office.Interop.Outlook
         public Application(string currentUser)
         {
             Session = new NameSpace(currentUser);
-            Calendar = new MAPIFolder("Calendar", currentUser);
+            Calendar = new MAPIFolder("Calendar", currentUser) { Application = this };
             explorer = new Explorer(Calendar);
         }
 
@@ -57,7 +57,16 @@ namespace Microsoft.Office.Interop.Outlook
 
         event ApplicationEvents_11_QuitEventHandler ApplicationEvents_11_Event.Quit { add => quit += value; remove => quit -= value; }
 
+        private readonly Dictionary<string, MAPIFolder> shared = new Dictionary<string, MAPIFolder>();
+
         public Explorer ActiveExplorer() => explorer;
+
+        /// <summary>Another mailbox's calendar, opened in this Outlook.</summary>
+        public MAPIFolder SharedCalendar(string owner)
+        {
+            if (!shared.TryGetValue(owner, out var folder)) shared[owner] = folder = new MAPIFolder($"Calendar - {owner}", owner) { Application = this };
+            return folder;
+        }
         public NameSpace GetNamespace(string type) => Session;
         public dynamic CreateItem(OlItemType type) => new AppointmentItem(this, Calendar);
 
@@ -66,7 +75,7 @@ namespace Microsoft.Office.Interop.Outlook
         /// <summary>Raises Application.Quit, as Outlook does when it closes.</summary>
         public void RaiseQuit() => quit?.Invoke();
 
-        public void Display(AppointmentItem item) => Inspector = new Inspector(item);
+        public void Display(AppointmentItem item) => Inspector = item == null ? null : new Inspector(item);
 
         /// <summary>Outlook's send: ItemSend first, then the request goes out unless a handler cancelled it.</summary>
         public bool Send(MeetingItem request)
@@ -200,7 +209,6 @@ namespace Microsoft.Office.Interop.Outlook
         {
             Application = application;
             Folder = folder;
-            folder.Application = application;
         }
 
         public string Subject { get; set; }

@@ -32,7 +32,6 @@ namespace OutlookHost
 
         private readonly List<RibbonControl> controls = new List<RibbonControl>();
         private readonly Dictionary<string, string> shown = new Dictionary<string, string>();
-        private readonly Dictionary<string, MAPIFolder> shared = new Dictionary<string, MAPIFolder>();
         private readonly HashSet<string> images = new HashSet<string>();
         private static Control marshal;
         private IEntryPoint addIn;
@@ -197,7 +196,7 @@ namespace OutlookHost
                             "ribbon                              the ribbon's controls: label, visible, enabled",
                             "click ID                            a ribbon control's action (menu ID: the calendar's context menu)",
                             "new SUBJECT | START | END | a@x, b@y a new appointment in the current calendar, opened",
-                            "open N | items | show [N]           open item N; list the calendar; item N (or the open one) whole",
+                            "open N | close | items | show [N]   open item N; close it; list the calendar; item N (or the open one) whole",
                             "invite N | body N TEXT              item N becomes a received invitation; set its body",
                             "send N | cancel N                   send item N's meeting request or its cancellation",
                             "select START | END                  the calendar view's selected time range",
@@ -227,6 +226,9 @@ namespace OutlookHost
                         item.Save();
                         item.Display(false);
                         return $"item {Folder.Items.Count} opened";
+                    case "close":
+                        App.Display(null);
+                        return "item closed";
                     case "open":
                         Item(rest).Display(false);
                         return $"item {rest} opened";
@@ -255,12 +257,7 @@ namespace OutlookHost
                         return $"selected {view.SelectedStartTime:yyyy-MM-dd HH:mm} - {view.SelectedEndTime:HH:mm}";
                     case "calendar":
                         var owner = rest.StartsWith("shared ") ? rest.Substring(7).Trim() : null;
-                        if (owner == null) App.ActiveExplorer().CurrentFolder = App.Calendar;
-                        else
-                        {
-                            if (!shared.TryGetValue(owner, out var folder)) shared[owner] = folder = new MAPIFolder($"Calendar - {owner}", owner);
-                            App.ActiveExplorer().CurrentFolder = folder;
-                        }
+                        App.ActiveExplorer().CurrentFolder = owner == null ? App.Calendar : App.SharedCalendar(owner);
                         return $"current calendar: {Folder.Name}";
                     case "quit":
                         Quit();

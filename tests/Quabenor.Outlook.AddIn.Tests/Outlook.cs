@@ -90,6 +90,7 @@ namespace Quabenor.Outlook.AddIn.Tests
                 if (SignedIn) Do("click btnSignOut");
             }
             Do("calendar own");
+            Do("close");
             Host.Run(() => { Host.App.Calendar.Items.List.Clear(); return 0; });
             File.Delete(BrowserLog);
             lock (output) output.Clear();
