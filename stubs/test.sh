@@ -7,6 +7,7 @@ tests="$PWD/tests/Quabenor.Outlook.AddIn.Tests/bin/Debug/net48"
 bin="$tests" . stubs/env.sh
 dotnet build Quabenor.Outlook.slnx -v q -nologo
 stubs/Services/setup.sh
+pkill -f "stubs/Services/bin/.*/Services.dll" || true  # the tests run their own services on 127.0.0.1:443
 export XDG_OPEN_LOG=$(mktemp)
 set +e
 LD_PRELOAD="$shell" xvfb-run -a -s "-screen 0 1280x1024x24" mono ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe \
