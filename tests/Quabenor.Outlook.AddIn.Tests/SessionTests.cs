@@ -30,6 +30,7 @@ namespace Quabenor.Outlook.AddIn.Tests
             Given(signedIn: false);
             SignIn();
             Assert.Equal("\"Check for Updates\" visible, enabled", Control("btnCheckUpdates"));
+            Until(() => ServicesLog.Contains("versions/121.4.019518/next 204"), "the update check after sign-in");
 
             Assert.Contains("btnSignOut             \"Sign Out\" visible", RunOutlook("ribbon"));
         }
