@@ -145,8 +145,12 @@ api.MapMethods("/v2/meetings/{id:int}", new[] { "PATCH" }, async (HttpContext ct
 {
     if (Caller(ctx) == null) return Results.Unauthorized();
     if (!meetings.TryGetValue(id, out var meeting)) return Results.NotFound();
-    Apply(meeting, await ctx.Request.ReadFormAsync());
-    return Meeting(ctx, meeting);
+    var changed = (JsonObject)meeting.DeepClone();
+    Apply(changed, await ctx.Request.ReadFormAsync());
+    if (DateTime.Parse((string)changed["end_time"]) <= DateTime.Parse((string)changed["start_time"]))
+        return Results.BadRequest(new { error = "end_time must be after start_time" });
+    meetings[id] = changed;
+    return Meeting(ctx, changed);
 });
 
 api.MapGet("/v2/meetings", (HttpContext ctx, DateTime after, DateTime before) =>

@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using System.Net.Http;
 using Microsoft.Office.Interop.Outlook;
@@ -64,6 +65,23 @@ namespace Quabenor.Outlook.AddIn.Tests
 
             Until(() => Output.Contains("sent: meeting request \"Planning\""), "the request to go out");
             Assert.Equal("Bobs", (string)Meeting((string)bobs["id"])["subject"]);
+        }
+
+        [Fact]
+        public void WhenTheUpdateFailsTheUserDecidesWhetherToSend()
+        {
+            Given();
+            var id = Create();
+            Host.Run(() => Item(1).End = Item(1).Start.AddMinutes(-30));
+
+            Post("send 1");
+            Answer("Quabenor for Outlook Meetings Error", "OK");
+            Answer("Quabenor for Outlook Meetings Error", "No");
+
+            Until(() => Property(1, "processState") == null, "the add-in to give up the send");
+            Assert.Contains("send of item 1 held by the add-in", Output);
+            Assert.DoesNotContain("sent:", Output);
+            Assert.Equal(new DateTime(2026, 12, 20, 10, 30, 0).ToUniversalTime(), ((DateTime)Meeting(id)["end_time"]).ToUniversalTime());
         }
 
         [Theory]
