@@ -49,6 +49,8 @@ namespace Quabenor.Outlook.AddIn.Tests
         public void ANewerVersionIsDownloadedAndInstalledWhenOutlookCloses()
         {
             Given(services: "--next-version 121.5.0");
+            Answer("Quabenor for Outlook Meetings: Update available", "No");  // the check that follows sign-in
+            Until(() => Host.Run(() => Application.OpenForms.Cast<Form>().All(f => !f.Visible)), "the declined update to close");
             Post("click btnCheckUpdates");
             Answer("Quabenor for Outlook Meetings: Update available", "Yes");
             Answer("Quabenor for Outlook Update", "OK");

@@ -23,6 +23,7 @@ namespace Quabenor.Outlook.AddIn.Tests
     public static class Outlook
     {
         public const string Alice = "alice@quabenor.example", Bob = "bob@quabenor.example", Carol = "carol@quabenor.example";
+        private static readonly string Bin = Path.GetDirectoryName(typeof(Outlook).Assembly.Location);
         private static readonly string Root = FindRoot();
         public static readonly string Profile = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "SoldaTia/Outlook/UserProfile.dat");
         private static readonly StringBuilder output = new StringBuilder();
@@ -38,7 +39,7 @@ namespace Quabenor.Outlook.AddIn.Tests
 
         private static string FindRoot()
         {
-            var dir = AppDomain.CurrentDomain.BaseDirectory;
+            var dir = Bin;
             while (!File.Exists(Path.Combine(dir, "Quabenor.Outlook.slnx"))) dir = Path.GetDirectoryName(dir.TrimEnd('/'));
             return dir;
         }
@@ -55,15 +56,18 @@ namespace Quabenor.Outlook.AddIn.Tests
             services.BeginOutputReadLine();
             servicesArgs = args;
             Assert.True(started.Wait(30000), "the services did not start");
-            AppDomain.CurrentDomain.DomainUnload -= End;
-            AppDomain.CurrentDomain.DomainUnload += End;
+            AppDomain.CurrentDomain.ProcessExit -= End;
+            AppDomain.CurrentDomain.ProcessExit += End;
         }
 
         private static void End(object sender, EventArgs e)
         {
-            if (Host != null && !Host.Exited) Host.Run(() => Host.Execute("quit"));
-            Host?.Run(() => { Application.ExitThread(); return 0; });
             try { services.Kill(); } catch (InvalidOperationException) { }
+            Host?.Begin(() =>
+            {
+                if (!Host.Exited) Host.Execute("quit");
+                Application.ExitThread();
+            });
         }
 
         /// <summary>
@@ -80,7 +84,7 @@ namespace Quabenor.Outlook.AddIn.Tests
                 File.Delete(Profile);
                 System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(ThisAddIn).TypeHandle);
                 var fired = Regex.Matches(Log, "Initialization timer fired").Count;
-                Host = Host.Start(Alice, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Quabenor.Outlook.AddIn.dll"));
+                Host = Host.Start(Alice, Path.Combine(Bin, "Quabenor.Outlook.AddIn.dll"));
                 Host.Out = new StringWriter(output);
                 Until(() => Regex.Matches(Log, "Initialization timer fired").Count > fired, "the start-up timer");
             }
@@ -101,7 +105,7 @@ namespace Quabenor.Outlook.AddIn.Tests
         /// <summary>Runs Outlook as its own program, as a user starts it, types these commands and returns what it printed.</summary>
         public static string RunOutlook(params string[] commands)
         {
-            var exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "OutlookHost.exe");
+            var exe = Path.Combine(Bin, "OutlookHost.exe");
             using (var outlook = Process.Start(new ProcessStartInfo("mono", exe) { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true }))
             {
                 var printed = outlook.StandardOutput.ReadToEndAsync();
