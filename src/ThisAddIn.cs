@@ -761,6 +761,7 @@ namespace Quabenor.Outlook.AddIn
                 RefreshDelegateSettings();
                 ribbon?.RefreshRibbon();
 
+                updateTimer?.Dispose();
                 updateTimer = new System.Windows.Forms.Timer
                 {
                     Interval = 2000
