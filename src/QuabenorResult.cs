@@ -1,17 +1,19 @@
+using System.Net;
 using Quabenor.Outlook.AddIn.ServiceObjects;
 
 namespace Quabenor.Outlook.AddIn
 {
     /// <summary>
-    /// Outcome of a service call: its status code and message. Any 2xx code is a success; 401 and 403 mean the
-    /// session is no longer valid.
+    /// Outcome of a service call: its status code and message, judged by JsonResult's rules.
     /// </summary>
     public class QuabenorResult
     {
-        public int Code { get; private set; }
-        public string Message { get; private set; }
-        public bool Success => Code >= 200 && Code < 300;
-        public bool NeedsAuth => Code == 401 || Code == 403;
+        private JsonResult result = new JsonResult();
+
+        public int Code => result.StatusCode;
+        public string Message => result.Message;
+        public bool Success => result.IsSuccess;
+        public bool NeedsAuth => result.IsUnauthorized;
 
         public QuabenorResult()
         {
@@ -24,13 +26,12 @@ namespace Quabenor.Outlook.AddIn
 
         public void SetResult(JsonResult result)
         {
-            SetResult(result.StatusCode, result.Message);
+            this.result = result;
         }
 
         public void SetResult(int code, string message)
         {
-            Code = code;
-            Message = message;
+            result = new JsonResult((HttpStatusCode)code, message);
         }
     }
 

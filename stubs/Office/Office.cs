@@ -31,8 +31,7 @@ namespace Microsoft.VisualStudio.Tools.Applications.Runtime
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class StartupObjectAttribute : Attribute
     {
-        public StartupObjectAttribute(int order) => Order = order;
-        public int Order { get; }
+        public StartupObjectAttribute(int order) { }
     }
 
     /// <summary>How the runtime drives a loaded add-in.</summary>
@@ -78,10 +77,7 @@ namespace Microsoft.Office.Tools.Outlook
 
     public interface IFormRegion { }
 
-    public class Factory
-    {
-        public Microsoft.Office.Tools.Ribbon.RibbonFactory RibbonFactory { get; } = new Microsoft.Office.Tools.Ribbon.RibbonFactory();
-    }
+    public class Factory { }
 
     public class FormRegionCollectionBase : List<IFormRegion>
     {

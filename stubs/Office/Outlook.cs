@@ -49,8 +49,7 @@ namespace Microsoft.Office.Interop.Outlook
         public NameSpace Session { get; }
         public MAPIFolder Calendar { get; }
         public Inspector Inspector { get; private set; }
-        /// <summary>Requests that went out: those Send raised ItemSend for and nobody cancelled.</summary>
-        public List<MeetingItem> Sent { get; } = new List<MeetingItem>();
+        /// <summary>Raised for each request that goes out: Send raised ItemSend for it and nobody cancelled.</summary>
         public event Action<MeetingItem> RequestSent;
         public event Action QuitRequested;
         public event ApplicationEvents_11_ItemSendEventHandler ItemSend;
@@ -82,11 +81,7 @@ namespace Microsoft.Office.Interop.Outlook
         {
             var cancel = false;
             ItemSend?.Invoke(request, ref cancel);
-            if (!cancel)
-            {
-                Sent.Add(request);
-                RequestSent?.Invoke(request);
-            }
+            if (!cancel) RequestSent?.Invoke(request);
             return !cancel;
         }
     }
@@ -154,7 +149,6 @@ namespace Microsoft.Office.Interop.Outlook
         public MAPIFolder(string name, string owner)
         {
             Name = name;
-            Owner = owner;
             Items = new Items(this);
             // Exchange's store ids carry the mailbox's legacy DN in UTF-16, as hex.
             var dn = "0000000038A1BB1005E5101AA1BB08002B2A56C20000454D534D44422E444C4C00000000" +
@@ -163,7 +157,6 @@ namespace Microsoft.Office.Interop.Outlook
         }
         internal Application Application { get; set; }
         public string Name { get; }
-        public string Owner { get; }
         public string StoreID { get; }
         public Items Items { get; }
     }
@@ -292,8 +285,6 @@ namespace Microsoft.Office.Interop.Outlook
 
         extension(UserProperties ps)
         {
-            public int Count => owners.TryGetValue(ps, out var item) ? item.Properties.Count : 0;
-
             public UserProperty Add(string name, OlUserPropertyType type, object addToFolderFields = null, object displayFormat = null)
             {
                 owners.TryGetValue(ps, out var item);

@@ -133,7 +133,7 @@ namespace OutlookHost
             catch (TargetInvocationException ex) { throw ex.InnerException; }
         }
 
-        private object Get(RibbonControl control, XElement element, string name, object fallback)
+        private string Get(RibbonControl control, XElement element, string name, string fallback)
         {
             var fixedValue = (string)element.Attribute(name);
             var callback = (string)element.Attribute("get" + char.ToUpper(name[0]) + name.Substring(1));
@@ -146,8 +146,8 @@ namespace OutlookHost
         private string Show(RibbonControl control)
         {
             var group = control.Element.Parent;
-            var visible = bool.Parse(Get(control, group, "visible", "True").ToString()) && bool.Parse(Get(control, control.Element, "visible", "True").ToString());
-            var enabled = bool.Parse(Get(control, control.Element, "enabled", "True").ToString());
+            var visible = bool.Parse(Get(control, group, "visible", "True")) && bool.Parse(Get(control, control.Element, "visible", "True"));
+            var enabled = bool.Parse(Get(control, control.Element, "enabled", "True"));
             return $"  {control.Id,-22} \"{Get(control, control.Element, "label", "")}\" {(visible ? "visible" : "hidden")}, {(enabled ? "enabled" : "disabled")}";
         }
 
@@ -214,7 +214,8 @@ namespace OutlookHost
                         return string.Join(Environment.NewLine, lines);
                     case "click":
                     case "menu":
-                        Call((string)Control(rest).Element.Attribute("onAction"), Control(rest));
+                        var clicked = Control(rest);
+                        Call((string)clicked.Element.Attribute("onAction"), clicked);
                         return $"clicked {rest}";
                     case "new":
                         AppointmentItem item = Folder == App.Calendar ? App.CreateItem(OlItemType.olAppointmentItem) : Folder.Items.Add(OlItemType.olAppointmentItem);

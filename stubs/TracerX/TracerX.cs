@@ -24,7 +24,6 @@ namespace TracerX
         public FullFilePolicy FullFilePolicy { get; set; }
         public uint Archives { get; set; }
         public string FullPath => Path.Combine(Directory ?? ".", Name + ".txt");
-        public bool IsOpen => writer != null;
 
         public void Open()
         {
@@ -75,7 +74,6 @@ namespace TracerX
             }
         }
 
-        public void Fatal(params object[] msg) => Write(TraceLevel.Fatal, msg);
         public void Error(params object[] msg) => Write(TraceLevel.Error, msg);
         public void Warn(params object[] msg) => Write(TraceLevel.Warn, msg);
         public void Info(params object[] msg) => Write(TraceLevel.Info, msg);
