@@ -62,9 +62,9 @@ namespace Quabenor.Outlook.AddIn
 
                 ThisAddIn.Log.Debug($"<Delegation> calendar owner account \"{owner}\"");
 
-                // The current user's address goes through the same regex, so both sides are
-                // compared as extracted tokens.
-                string user = GetAccount(Globals.ThisAddIn.Application.Session.CurrentUser.AddressEntry.Address);
+                // The current user's address is taken as it is: an Exchange mailbox's is a directory
+                // path with no "@" for the regex to find, and GetEmail resolves either form.
+                string user = Globals.ThisAddIn.Application.Session.CurrentUser.AddressEntry.Address;
                 if (String.IsNullOrEmpty(user))
                 {
                     ThisAddIn.Log.Warn("<Delegation> failed to get current user account");

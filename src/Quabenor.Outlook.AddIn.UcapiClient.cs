@@ -321,8 +321,8 @@ namespace Quabenor.Outlook.AddIn {
 
         ThisAddIn.Log.Info($"[ucapi] RESPONSE {method}:{url}{Environment.NewLine}Body: {result.Data ?? (JToken)"N/A"}");
       } catch (Exception ex) {
-        ThisAddIn.Log.Error($"[ucapi] ({SessionId}) jsonCall to {url} failed (exception: {ex})");
-        if (result == null) {
+        ThisAddIn.Log.Error($"[ucapi] jsonCall to {url} failed (exception: {ex})");
+        if (result == null || result.IsSuccess) {
           result = new JsonResult(HttpStatusCode.InternalServerError, "Error");
         }
         result.Data = new JProperty("Error", ex.Message);
@@ -375,7 +375,7 @@ namespace Quabenor.Outlook.AddIn {
         if (!string.IsNullOrWhiteSpace(responseLog)) {
           ThisAddIn.Log.Info(responseLog);
         }
-        ThisAddIn.Log.Error($"[ucapi] ({SessionId}) jsonCall to {req.RequestUri.AbsoluteUri} failed (exception: {ex})");
+        ThisAddIn.Log.Error($"[ucapi] jsonCall to {req.RequestUri.AbsoluteUri} failed (exception: {ex})");
         if (result == null) {
           result = new JsonResult(HttpStatusCode.InternalServerError, "Error");
         }

@@ -1080,6 +1080,8 @@ namespace Quabenor.Outlook.AddIn
                         MessageBox.Show("Cannot get Quabenor meeting properties.", "Quabenor for Outlook Meetings",
                             MessageBoxButtons.OK, MessageBoxIcon.Error);
                     }
+
+                    return false;
                 }
                 else
                 {
@@ -1162,6 +1164,7 @@ namespace Quabenor.Outlook.AddIn
             catch (Exception ex)
             {
                 Log.Error($"[main ] update meeting exception: {ex}");
+                return false;
             }
             finally
             {
@@ -1219,7 +1222,7 @@ namespace Quabenor.Outlook.AddIn
             }
             catch (Exception ex)
             {
-                EventLog.WriteEntry("Outlook", string.Format($"InitLogSystem exception: {ex}"), EventLogEntryType.Error);
+                EventLog.WriteEntry("Outlook", $"InitLogSystem exception: {ex}", EventLogEntryType.Error);
             }
         }
 

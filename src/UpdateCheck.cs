@@ -243,7 +243,7 @@ namespace Quabenor.Outlook.AddIn
 					ThisAddIn.Log.Debug("Cancelled update via request.");
 				}
 
-				base.OnClosed(e);
+				base.OnClosing(e);
 			}
 			else
 			{

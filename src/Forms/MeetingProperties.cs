@@ -53,8 +53,8 @@ namespace Quabenor.Outlook.AddIn.Forms
                 Closed = defaultPresets.Closed.Clone(),
                 Webinar = defaultPresets.Webinar.Clone()
             };
-            // Runs before the controls exist. Ids it doesn't match, including "P" and "C", leave
-            // index 0 (Open).
+            // Runs before the controls exist. The private variants "P" and "C" come here as "R";
+            // ids it doesn't match leave index 0 (Open).
             this.SelectMode(this.presets.MeetingMode.Id);
             // Order must follow OpenIndex, PrivateIndex, LargeIndex.
             this.images.Add(new Bitmap(Properties.Resources.icon_open_meeting));
@@ -200,6 +200,8 @@ namespace Quabenor.Outlook.AddIn.Forms
         {
             if (disposing && this.components != null)
                 this.components.Dispose();
+            if (disposing)
+                this.images.ForEach(image => image.Dispose());
             base.Dispose(disposing);
         }
 

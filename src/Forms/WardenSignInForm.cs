@@ -72,6 +72,7 @@ namespace Quabenor.Outlook.AddIn.Forms
 		{
 			try
 			{
+				this.browserDialog?.Dispose();
 				this.browserDialog = new SamlBrowserDialog
 				{
 					SamlUrl = this.SamlUrl
@@ -185,6 +186,10 @@ namespace Quabenor.Outlook.AddIn.Forms
 			if (disposing && (this.components != null))
 			{
 				this.components.Dispose();
+			}
+			if (disposing)
+			{
+				this.browserDialog?.Dispose();
 			}
 			base.Dispose(disposing);
 		}

@@ -31,15 +31,17 @@ namespace Quabenor.Outlook.AddIn.ServiceObjects
             };
             switch (meeting.Mode)
             {
-                // Here only "O", "R" and "W" are mapped. Other modes keep the built-in defaults,
-                // and then reading Default can throw if the mode is not known to the string
-                // indexer.
+                // Modes map to slots as in the string indexer. Other modes keep the built-in
+                // defaults, and then reading Default throws.
                 case "O":
                     Open = settings;
                     break;
                 case "R":
+                case "P":
+                case "C":
                     Closed = settings;
                     break;
+                case "E":
                 case "W":
                     Webinar = settings;
                     break;

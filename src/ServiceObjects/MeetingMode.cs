@@ -24,6 +24,8 @@ namespace Quabenor.Outlook.AddIn.ServiceObjects
                 case "o":
                     return MeetingMode.Open;
                 case "r":
+                case "p":
+                case "c":
                     return MeetingMode.Private;
                 case "w":
                 case "e":

@@ -88,7 +88,8 @@ namespace Microsoft.Office.Interop.Outlook
 
     public class NameSpace
     {
-        public NameSpace(string currentUser) => CurrentUser = CreateRecipient(currentUser);
+        /// <summary>Outlook's own user has an Exchange mailbox: its address entry holds the mailbox's legacy DN.</summary>
+        public NameSpace(string currentUser) => CurrentUser = CreateRecipient(AddressEntry.Mailbox(currentUser));
         public Recipient CurrentUser { get; }
         public Recipient CreateRecipient(string address) => new Recipient(address);
     }
@@ -106,16 +107,27 @@ namespace Microsoft.Office.Interop.Outlook
 
     public class AddressEntry
     {
+        private static readonly Dictionary<string, string> mailboxes = new Dictionary<string, string>();
         public AddressEntry(string address) => Address = address;
         public string Address { get; }
 
-        /// <summary>Every entry with an SMTP-like address is an Exchange user here; others are not.</summary>
+        /// <summary>The legacy DN of the Exchange mailbox with this SMTP address, as Exchange names it.</summary>
+        internal static string Mailbox(string smtp)
+        {
+            var dn = "/o=ExchangeLabs/ou=Exchange Administrative Group/cn=Recipients/cn=" + smtp.Split('@')[0];
+            lock (mailboxes) mailboxes[dn] = smtp;
+            return dn;
+        }
+
+        /// <summary>Every entry with a mailbox's legacy DN or an SMTP-like address is an Exchange user here; others are not.</summary>
         public ExchangeUser GetExchangeUser()
         {
+            string smtp;
+            lock (mailboxes) mailboxes.TryGetValue(Address, out smtp);
             var at = Address.LastIndexOf('@');
-            if (at < 1 || Address.IndexOf('/') >= 0) return null;
+            if (smtp == null && (at < 1 || Address.IndexOf('/') >= 0)) return null;
             var user = new ExchangeUser();
-            user.PrimarySmtpAddress = Address.ToLowerInvariant();
+            user.PrimarySmtpAddress = (smtp ?? Address).ToLowerInvariant();
             return user;
         }
     }

@@ -114,7 +114,7 @@ namespace OutlookHost
             }
             addIn.FinishInitialization();
             addIn.InitializeDataBindings();
-            Out.WriteLine($"Outlook stand-in: {type.FullName} loaded for {App.Session.CurrentUser.Address}; type help for commands.");
+            Out.WriteLine($"Outlook stand-in: {type.FullName} loaded for {App.Session.CurrentUser.AddressEntry.GetExchangeUser().PrimarySmtpAddress}; type help for commands.");
         }
 
         object IServiceProvider.GetService(Type serviceType) => serviceType == typeof(OutlookApplication) ? App : null;

@@ -100,6 +100,23 @@ namespace Quabenor.Outlook.AddIn.Tests
         }
 
         [Fact]
+        public void OptionsOfAPrivateVariantMeetingKeepItsSettings()
+        {
+            Given();
+            var id = (string)JObject.Parse(Api(HttpMethod.Post, "v2/meetings", "subject=Planning&mode=P&start_time=2026-12-20T09:00:00Z&end_time=2026-12-20T09:30:00Z"))["id"];
+            Do("new Planning | 2026-12-20 10:00 | 2026-12-20 10:30 |");
+            Host.Run(() => ThisAddIn.SetUserProperty(Host.App.Calendar.Items[1], "meetingId", id));
+
+            Post("click btnMeetingOptions");
+            var dialog = Dialog("MeetingProperties");
+            Assert.Equal("Private Meeting", Host.Run(() => Find<ComboBox>(dialog, c => true).Text));
+            Press(dialog, "OK");
+
+            Until(() => (string)Meeting(id)["mode"] == "R", "the options to reach the service");
+            Assert.False((bool)Meeting(id)["display_toll_free"]);
+        }
+
+        [Fact]
         public void TheOptionsFollowTheUsersCapabilities()
         {
             Given(services: "--user bob@quabenor.example");

@@ -84,6 +84,32 @@ namespace Quabenor.Outlook.AddIn.Tests
             Assert.Equal(new DateTime(2026, 12, 20, 10, 30, 0).ToUniversalTime(), ((DateTime)Meeting(id)["end_time"]).ToUniversalTime());
         }
 
+        [Fact]
+        public void WhenTheMeetingCannotBeReadTheUserDecidesWhetherToSend()
+        {
+            Given();
+            Do("new Planning | 2026-12-20 10:00 | 2026-12-20 10:30 | bob@quabenor.example");
+            Host.Run(() => ThisAddIn.SetUserProperty(Item(1), "meetingId", "700000"));
+
+            Post("send 1");
+            Answer("Quabenor for Outlook Meetings", "OK");
+            Answer("Quabenor for Outlook Meetings Error", "No");
+            Until(() => Property(1, "processState") == null, "the add-in to give up the send");
+
+            // With the services out of reach, the failed call is logged without the session token.
+            var log = Log.Length;
+            Services("--port 444");
+            Post("send 1");
+            Answer("Quabenor for Outlook Meetings", "OK");
+            Answer("Quabenor for Outlook Meetings Error", "No");
+            Until(() => Property(1, "processState") == null, "the add-in to give up the send");
+
+            Assert.DoesNotContain("sent:", Output);
+            var failed = Log.Substring(log).Split('\n').Where(l => l.Contains("jsonCall to")).ToList();
+            Assert.NotEmpty(failed);
+            Assert.All(failed, l => Assert.DoesNotMatch("[0-9a-f]{32}", l));
+        }
+
         [Theory]
         [InlineData("No", false)]
         [InlineData("Yes", true)]

@@ -25,6 +25,26 @@ namespace Quabenor.Outlook.AddIn.Tests
         }
 
         [Fact]
+        public void ALogSettingThatFailsStillLetsTheAddInStart()
+        {
+            Given(signedIn: false);
+            var home = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "quabenor-home")).FullName;
+            File.WriteAllText(Path.Combine(home, "logger.xml"), "<TracerX><TextFileTraceLevel>{Verbose}</TextFileTraceLevel></TracerX>");
+            System.Environment.SetEnvironmentVariable("userprofile", home);  // Mono's name for %userprofile%
+            // A first start: Mono saves every setting, logConfigFile too, once the add-in saves its device id.
+            var saved = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData), "OutlookHost");
+            if (Directory.Exists(saved)) Directory.Delete(saved, true);
+            try
+            {
+                Assert.Contains("btnSignIn              \"Sign In\" visible, enabled", RunOutlook("ribbon"));
+            }
+            finally
+            {
+                System.Environment.SetEnvironmentVariable("userprofile", null);
+            }
+        }
+
+        [Fact]
         public void SignInSavesTheProfileAndTheNextStartIsSignedInFromIt()
         {
             Given(signedIn: false);
