@@ -12,7 +12,7 @@ namespace Quabenor.Outlook.AddIn.Forms
     /// </summary>
     public class ConflictFormMore : Form
     {
-        private IContainer components = (IContainer)null;
+        private IContainer components = null;
         private Button btnCancel;
         private Button newMeeting;
         private TextBox header;
@@ -92,12 +92,12 @@ namespace Quabenor.Outlook.AddIn.Forms
             this.footer.Text = "If your intention was to start the scheduled meeting, click Cancel and select the meeting you want to start, otherwise click New Meeting to start a new meeting.";
             this.AutoScaleDimensions = new SizeF(12f, 25f);
             this.AutoScaleMode = AutoScaleMode.Font;
-            this.CancelButton = (IButtonControl)this.btnCancel;
+            this.CancelButton = this.btnCancel;
             this.ClientSize = new Size(884, 231);
-            this.Controls.Add((Control)this.footer);
-            this.Controls.Add((Control)this.header);
-            this.Controls.Add((Control)this.newMeeting);
-            this.Controls.Add((Control)this.btnCancel);
+            this.Controls.Add(this.footer);
+            this.Controls.Add(this.header);
+            this.Controls.Add(this.newMeeting);
+            this.Controls.Add(this.btnCancel);
             this.FormBorderStyle = FormBorderStyle.FixedSingle;
             this.Icon = (System.Drawing.Icon)componentResourceManager.GetObject("$this.Icon");
             this.Margin = new Padding(4, 4, 4, 4);

@@ -12,7 +12,7 @@ namespace Quabenor.Outlook.AddIn.Forms
     /// </summary>
     public class ConflictFormOne : Form
     {
-        private IContainer components = (IContainer)null;
+        private IContainer components = null;
         private Button btnCancel;
         private Button newMeeting;
         private Button btnScheduled;
@@ -33,7 +33,7 @@ namespace Quabenor.Outlook.AddIn.Forms
             this.subject.Text = string.IsNullOrEmpty(meeting.subject) ? string.Empty : meeting.subject;
             // Both ends use local time and the long time pattern, e.g. "9:00:00 AM - 9:30:00 AM"
             // in en-US.
-            this.time.Text = string.Format("{0:T} - {1:T}", (object)meeting.startTime.ToLocalTime(), (object)meeting.endTime.ToLocalTime());
+            this.time.Text = string.Format("{0:T} - {1:T}", meeting.startTime.ToLocalTime(), meeting.endTime.ToLocalTime());
         }
 
         private void BtnCancelClick(object sender, EventArgs e)
@@ -154,17 +154,17 @@ namespace Quabenor.Outlook.AddIn.Forms
             this.footer.Text = "If your intention was to start the scheduled meeting, click Scheduled, otherwise click New Meeting to start a new meeting.";
             this.AutoScaleDimensions = new SizeF(12f, 25f);
             this.AutoScaleMode = AutoScaleMode.Font;
-            this.CancelButton = (IButtonControl)this.btnCancel;
+            this.CancelButton = this.btnCancel;
             this.ClientSize = new Size(884, 354);
-            this.Controls.Add((Control)this.footer);
-            this.Controls.Add((Control)this.time);
-            this.Controls.Add((Control)this.subject);
-            this.Controls.Add((Control)this.panel2);
-            this.Controls.Add((Control)this.header);
-            this.Controls.Add((Control)this.panel1);
-            this.Controls.Add((Control)this.btnScheduled);
-            this.Controls.Add((Control)this.newMeeting);
-            this.Controls.Add((Control)this.btnCancel);
+            this.Controls.Add(this.footer);
+            this.Controls.Add(this.time);
+            this.Controls.Add(this.subject);
+            this.Controls.Add(this.panel2);
+            this.Controls.Add(this.header);
+            this.Controls.Add(this.panel1);
+            this.Controls.Add(this.btnScheduled);
+            this.Controls.Add(this.newMeeting);
+            this.Controls.Add(this.btnCancel);
             this.FormBorderStyle = FormBorderStyle.FixedSingle;
             this.Icon = (System.Drawing.Icon)componentResourceManager.GetObject("$this.Icon");
             this.Margin = new Padding(4, 4, 4, 4);
