@@ -23,7 +23,7 @@ namespace Quabenor.Outlook.AddIn.Forms
         private readonly MeetingDefaults presets;
         private int selectedIndex;
         private bool tollNumbers = true;
-        private int defset;
+        private int defaultIndex;
         private List<Bitmap> images = new List<Bitmap>(3);
         private IContainer components = null;
         private ComboBox cbPreset;
@@ -60,7 +60,7 @@ namespace Quabenor.Outlook.AddIn.Forms
             this.images.Add(new Bitmap(Properties.Resources.icon_open_meeting));
             this.images.Add(new Bitmap(Properties.Resources.icon_closed_meeting));
             this.images.Add(new Bitmap(Properties.Resources.icon_webinar));
-            this.defset = this.selectedIndex;
+            this.defaultIndex = this.selectedIndex;
             this.Options = new OptionsList(this.presets);
             this.InitializeComponent();
             // KeyPreview lets Esc reach the form even when a control has focus.
@@ -87,14 +87,14 @@ namespace Quabenor.Outlook.AddIn.Forms
             switch (mode)
             {
                 case "O":
-                    this.selectedIndex = 0;
+                    this.selectedIndex = OpenIndex;
                     break;
                 case "R":
-                    this.selectedIndex = 1;
+                    this.selectedIndex = PrivateIndex;
                     break;
                 case "E":
                 case "W":
-                    this.selectedIndex = 2;
+                    this.selectedIndex = LargeIndex;
                     break;
             }
         }
@@ -119,18 +119,17 @@ namespace Quabenor.Outlook.AddIn.Forms
 
         private void BtnOkClick(object sender, EventArgs e)
         {
-            string str1 = "Open Meeting";
+            string meetingName = "Open Meeting";
             switch (this.selectedIndex)
             {
-                case 1:
-                    str1 = "Closed Meeting";
+                case PrivateIndex:
+                    meetingName = "Closed Meeting";
                     break;
-                case 2:
-                    str1 = "Large Meeting";
+                case LargeIndex:
+                    meetingName = "Large Meeting";
                     break;
             }
-            string str2 = string.Format("Selected {0}. Preferences:{1}{2}", (object)str1, (object)Environment.NewLine, (object)this.Selected?.Value);
-            ThisAddIn.Log.Info(str2);
+            ThisAddIn.Log.Info(string.Format("Selected {0}. Preferences:{1}{2}", meetingName, Environment.NewLine, this.Selected?.Value));
             this.DialogResult = DialogResult.OK;
             this.Close();
         }
@@ -140,16 +139,16 @@ namespace Quabenor.Outlook.AddIn.Forms
             this.selectedIndex = this.cbPreset.SelectedIndex;
             // Keeps presets.Mode in step with the combo box.
             this.presets.Mode = this.Selected.Mode;
-            this.pbPreset.Image = (Image)this.images[this.selectedIndex];
+            this.pbPreset.Image = this.images[this.selectedIndex];
             switch (this.selectedIndex)
             {
-                case 0:
+                case OpenIndex:
                     this.lbDescription.Text = "Anyone in my company can start my meetings or join as a Presenter.";
                     break;
-                case 1:
+                case PrivateIndex:
                     this.lbDescription.Text = "Private meetings may only be started by the host/delegate.\nEveryone else will be joined as an attendee.";
                     break;
-                case 2:
+                case LargeIndex:
                     this.lbDescription.Text = "In Large Meeting mode attendees cannot see each other and can only chat with the Host.";
                     break;
             }
@@ -158,7 +157,7 @@ namespace Quabenor.Outlook.AddIn.Forms
             this.BindChecks();
             // Large mode without the Webinar capability disables everything, including OK, so only
             // Esc closes the dialog.
-            if (!ThisAddIn.UserSettings.Capabilities.Webinar && this.selectedIndex == 2)
+            if (!ThisAddIn.UserSettings.Capabilities.Webinar && this.selectedIndex == LargeIndex)
             {
                 this.chTollFreeNumber.Enabled = false;
                 this.chAutoAccept.Enabled = false;
@@ -170,7 +169,7 @@ namespace Quabenor.Outlook.AddIn.Forms
             {
                 this.chTollFreeNumber.Enabled = ThisAddIn.UserSettings.Capabilities.Tollfree && this.tollNumbers;
                 // Auto-accept and chimes stay unavailable in Large mode.
-                this.chAutoAccept.Enabled = this.chAudioChimes.Enabled = this.selectedIndex != 2;
+                this.chAutoAccept.Enabled = this.chAudioChimes.Enabled = this.selectedIndex != LargeIndex;
                 this.chAutoRecording.Enabled = ThisAddIn.UserSettings.Capabilities.Recording;
                 this.btnOk.Enabled = true;
             }
