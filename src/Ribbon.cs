@@ -38,10 +38,10 @@ namespace Quabenor.Outlook.AddIn {
                 // An organizer's item, meeting or not, counts as already converted only when it
                 // carries the "meetingId" user property. Otherwise it offers Create.
                 if (status == OlMeetingStatus.olNonMeeting) {
-                    action = (ThisAddIn.GetUserProperty(appt, "meetingId") != null) ? BtnAction.Start : BtnAction.Create;
+                    action = (ThisAddIn.GetUserProperty(appt, ThisAddIn.MeetingId) != null) ? BtnAction.Start : BtnAction.Create;
                 }
                 else if (status == OlMeetingStatus.olMeeting) {
-                    action = (ThisAddIn.GetUserProperty(appt, "meetingId") != null) ? BtnAction.Start : BtnAction.Create;
+                    action = (ThisAddIn.GetUserProperty(appt, ThisAddIn.MeetingId) != null) ? BtnAction.Start : BtnAction.Create;
                 }
                 else if (status == OlMeetingStatus.olMeetingReceived) {
                     // A received invitation carries no "meetingId" property, so joining depends on
@@ -107,10 +107,10 @@ namespace Quabenor.Outlook.AddIn {
 
         public async void OnQuabenorMeeting(IRibbonControl control) {
             try {
-                Inspector appApp = (Inspector)control.Context;
-                AppointmentItem appt = (AppointmentItem)appApp.CurrentItem;
+                Inspector appointmentWindow = (Inspector)control.Context;
+                AppointmentItem appt = (AppointmentItem)appointmentWindow.CurrentItem;
 
-                BtnAction action = GetAction(appApp);
+                BtnAction action = GetAction(appointmentWindow);
                 if (action == BtnAction.Create) await main.CreateMeeting(appt);
                 else if (action == BtnAction.Start) main.StartMeeting(appt);
                 else if (action == BtnAction.Join) main.JoinMeeting(appt);

@@ -150,7 +150,7 @@ namespace Quabenor.Outlook.AddIn
                 CurrentEnvironment = EnvironmentInfo.Production;
             }
 
-            if (EnvironmentInfo.Branch == "N/A" && EnvironmentInfo.Commit == "N/A")
+            if (EnvironmentInfo.Branch == EnvironmentInfo.NotAvailable && EnvironmentInfo.Commit == EnvironmentInfo.NotAvailable)
             {
                 Log.Warn($"Failed to parse assembly info description: [{AssemblyInfo.Description}]");
             }
