@@ -134,7 +134,7 @@ namespace Quabenor.Outlook.AddIn {
     #region Async REST-calls to UCAPI
 
     public async Task<QuabenorResult> UploadLogsToSplunk() {
-      var fResult = new QuabenorResult(200, "No logs to upload.");
+      var fResult = new QuabenorResult((int)HttpStatusCode.OK, "No logs to upload.");
 
       if(Logger.SplunkLogging.HasEntries) {
         string url = $"{goApiUrl}/v2/logs";
@@ -258,7 +258,7 @@ namespace Quabenor.Outlook.AddIn {
       var url = ThisAddIn.CurrentEnvironment.CitadelUrl + $"applications/fuzeoutlook/windows/versions/{ThisAddIn.ProductVersion}/next";
       var response = await JsonCall(url, "", RequestType.GET, false, httpCitadelClient, false, cancelToken);
       fResult.SetResult(response);
-      if (response.IsSuccess && response.StatusCode != 204) {
+      if (response.IsSuccess && response.Status != HttpStatusCode.NoContent) {
         var ok = response.Data["data"].ToObject<CitadelVersionResponse>(JsonSerializer.Create(citadelJsonSetting));
         fResult.SetValue(ok);
       }

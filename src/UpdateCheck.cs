@@ -58,7 +58,7 @@ namespace Quabenor.Outlook.AddIn
 
 				if (this.DialogResult != DialogResult.Cancel
 					&& server.Success
-					&& server.Code != 204
+					&& server.Code != (int)HttpStatusCode.NoContent
 					&& server.Value != null
 					&& this.IsNewVersion(server.Value))
 				{
