@@ -328,7 +328,7 @@ namespace Quabenor.Outlook.AddIn
 
         private string GetProfilePath()
         {
-            var profileDir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "SoldaTia/Outlook/"); ;
+            var profileDir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "SoldaTia/Outlook/");
 
             if (!Directory.Exists(profileDir))
             {

@@ -176,7 +176,7 @@ namespace Quabenor.Outlook.AddIn {
       return fResult;
     }
 
-    public async Task<QuabenorResult<QuabenorMeeting>> CreateMeetingGo(Microsoft.Office.Interop.Outlook.AppointmentItem item, string moderaterEmail, string mode, MeetingDefaultSettings options) {
+    public async Task<QuabenorResult<QuabenorMeeting>> CreateMeetingGo(Microsoft.Office.Interop.Outlook.AppointmentItem item, string moderatorEmail, string mode, MeetingDefaultSettings options) {
       QuabenorResult<QuabenorMeeting> fResult = new QuabenorResult<QuabenorMeeting>();
       var postUrl = $"{goApiUrl}/v2/meetings";
       var newMeeting = new CreateMeeting(item.Subject, item.Start, item.End, mode, options);

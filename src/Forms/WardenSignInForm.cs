@@ -19,7 +19,7 @@ namespace Quabenor.Outlook.AddIn.Forms
 		private Button btnCancel;
 		private Label lblStatus;
 		private Label lblError;
-		private LinkLabel lnkRerty;
+		private LinkLabel lnkRetry;
 		private Panel pnlValidating;
 		private Panel pnlError;
 		#endregion
@@ -174,7 +174,7 @@ namespace Quabenor.Outlook.AddIn.Forms
 		/// <summary>
 		/// Opens a fresh browser dialog, repeating the whole sign-in.
 		/// </summary>
-		private void lnkRerty_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
+		private void lnkRetry_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
 		{
 			this.LaunchAuthBrowser();
 		}
@@ -203,7 +203,7 @@ namespace Quabenor.Outlook.AddIn.Forms
 			this.btnCancel = new Button();
 			this.lblStatus = new Label();
 			this.lblError = new Label();
-			this.lnkRerty = new LinkLabel();
+			this.lnkRetry = new LinkLabel();
 			this.pnlValidating = new Panel();
 			this.pnlError = new Panel();
 			this.pnlValidating.SuspendLayout();
@@ -243,16 +243,16 @@ namespace Quabenor.Outlook.AddIn.Forms
 			this.lblError.TabIndex = 5;
 			this.lblError.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
 
-			this.lnkRerty.AutoSize = true;
-			this.lnkRerty.Location = new System.Drawing.Point(136, 68);
-			this.lnkRerty.Margin = new Padding(2, 0, 2, 0);
-			this.lnkRerty.Name = "lnkRerty";
-			this.lnkRerty.Size = new System.Drawing.Size(32, 13);
-			this.lnkRerty.TabIndex = 6;
-			this.lnkRerty.TabStop = true;
-			this.lnkRerty.Text = "Retry";
-			this.lnkRerty.VisitedLinkColor = System.Drawing.Color.Blue;
-			this.lnkRerty.LinkClicked += this.lnkRerty_LinkClicked;
+			this.lnkRetry.AutoSize = true;
+			this.lnkRetry.Location = new System.Drawing.Point(136, 68);
+			this.lnkRetry.Margin = new Padding(2, 0, 2, 0);
+			this.lnkRetry.Name = "lnkRetry";
+			this.lnkRetry.Size = new System.Drawing.Size(32, 13);
+			this.lnkRetry.TabIndex = 6;
+			this.lnkRetry.TabStop = true;
+			this.lnkRetry.Text = "Retry";
+			this.lnkRetry.VisitedLinkColor = System.Drawing.Color.Blue;
+			this.lnkRetry.LinkClicked += this.lnkRetry_LinkClicked;
 
 			this.pnlValidating.Anchor = ((AnchorStyles.None));
 			this.pnlValidating.Controls.Add(this.pgrValidation);
@@ -262,7 +262,7 @@ namespace Quabenor.Outlook.AddIn.Forms
 			this.pnlValidating.Size = new System.Drawing.Size(312, 116);
 			this.pnlValidating.TabIndex = 7;
 
-			this.pnlError.Controls.Add(this.lnkRerty);
+			this.pnlError.Controls.Add(this.lnkRetry);
 			this.pnlError.Controls.Add(this.lblError);
 			this.pnlError.Location = new System.Drawing.Point(8, 12);
 			this.pnlError.Name = "pnlError";
